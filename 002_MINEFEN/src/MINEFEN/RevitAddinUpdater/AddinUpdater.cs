@@ -1,0 +1,102 @@
+using Microsoft.Win32;
+using Octokit;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace MINEFEN.RevitAddinUpdater
+{
+	internal class AddinUpdater
+	{
+		private const string baseUrl = "https://api.github.com";
+
+		private const string owner = "minefen-srls";
+
+		private const string variableName = "MinefenKey";
+
+		private GitHubClient _client;
+
+		private string _updateFolder;
+
+		private const string ax = "MINEFEN";
+
+		private string _personalToken = "";
+
+		internal AddinVersion versioneCorrente;
+
+		public AddinUpdater(string repoName)
+		{
+			this._personalToken = Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\MINEFEN\\" + repoName, "MinefenApiKey", null) as string;
+			Octokit.ProductHeaderValue productInformation = new Octokit.ProductHeaderValue("MINEFEN");
+			this._client = new GitHubClient(productInformation);
+			this._client.Credentials = new Credentials(this._personalToken);
+			this._updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "MINEFEN");
+		}
+
+		public async Task<Repository> GetRepository(string repoName)
+		{
+			return await this._client.Repository.Get("minefen-srls", repoName);
+		}
+
+		public async Task<Release> GetLatestRelease(Repository repository)
+		{
+			return await this._client.Repository.Release.GetLatest(repository.Id);
+		}
+
+		public async Task<Release> GetLatestRelease(string owner, string repoName)
+		{
+			return await this._client.Repository.Release.GetLatest(owner, repoName);
+		}
+
+		public async Task<ReleaseAsset> GetFirstAsset(Repository repository, Release release)
+		{
+			int assetId = Enumerable.First<ReleaseAsset>(release.Assets).Id;
+			return await this._client.Repository.Release.GetAsset(repository.Id, assetId);
+		}
+
+		public async Task UpdateAddin(string repoName, string currentVersion, string repoOwner = "minefen-srls")
+		{
+			try
+			{
+				string repositoryName = repoName;
+				string owner = repoOwner;
+				string localFolder = Path.Combine(this._updateFolder, repositoryName);
+				if (!Directory.Exists(localFolder))
+				{
+					Directory.CreateDirectory(localFolder);
+				}
+				string doveSalvare = localFolder + "\\" + repositoryName + ".exe";
+				Release latestRelease = await this._client.Repository.Release.GetLatest(owner, repositoryName);
+				AddinVersion VersioneAggiornata = new AddinVersion(latestRelease.TagName);
+				if (!VersioneAggiornata.IsGreaterOrEqual(this.versioneCorrente))
+				{
+					return;
+				}
+				int assetId = Enumerable.First<ReleaseAsset>(latestRelease.Assets).Id;
+				string url = $"{"https://api.github.com"}/repos/{owner}/{repositoryName}/releases/assets/{assetId}";
+				HttpClient httpClient = new HttpClient();
+				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + this._personalToken);
+				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
+				httpClient.DefaultRequestHeaders.Add("User-Agent", "Update Addin Minefen");
+				Stream stream = await httpClient.GetStreamAsync(url);
+				FileStream fs = File.Create(doveSalvare);
+				await stream.CopyToAsync(fs);
+				stream.Dispose();
+				fs.Close();
+				System.Diagnostics.Process.Start(doveSalvare);
+			}
+			catch (System.Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+
+		internal void ImpostaVersione(string version)
+		{
+			this.versioneCorrente = new AddinVersion(version);
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using Microsoft.Win32;
+using Octokit;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace MINEFEN.RevitAddinUpdater
+{
+	internal static class Program
+	{
+		private const string baseUrl = "https://api.github.com";
+
+		[System.STAThread]
+		private static async Task Main(string[] args)
+		{
+			if (args.Length == 0)
+			{
+				return;
+			}
+			string[] row = args[0].Split(new char[1] { ' ' });
+			string owner = row[0];
+			string repositoryName = row[1];
+			AddinVersion thisVersion = new AddinVersion(row[2]);
+			string productHeaderValue = "MINEFEN";
+			string personalToken = Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\MINEFEN\\" + repositoryName, "MinefenApiKey", null) as string;
+			if (personalToken == null)
+			{
+				MessageBox.Show(repositoryName + "\nImpossibile contattare il server:\nhttp key mancante, provare a reinstallare l'addin.");
+				return;
+			}
+			GitHubClient client = new GitHubClient(new Octokit.ProductHeaderValue(productHeaderValue));
+			client.Credentials = new Credentials(personalToken);
+			string updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), productHeaderValue);
+			try
+			{
+				Release latestRelease = await client.Repository.Release.GetLatest(owner, repositoryName);
+				AddinVersion versioneAggiornata = new AddinVersion(latestRelease.TagName);
+				if (!versioneAggiornata.IsGreaterOrEqual(thisVersion))
+				{
+					return;
+				}
+				string localFolder = Path.Combine(updateFolder, repositoryName);
+				if (!Directory.Exists(localFolder))
+				{
+					Directory.CreateDirectory(localFolder);
+				}
+				string doveSalvare = localFolder + "\\" + repositoryName + "_" + latestRelease.TagName + ".exe";
+				int id = Enumerable.First(latestRelease.Assets).Id;
+				string url = $"https://api.github.com/repos/{owner}/{repositoryName}/releases/assets/{id}";
+				HttpClient httpClient = new HttpClient();
+				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + personalToken);
+				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
+				httpClient.DefaultRequestHeaders.Add("User-Agent", "test devuser github api c#");
+				Stream stream = await httpClient.GetStreamAsync(url);
+				FileStream fs = File.Create(doveSalvare);
+				await stream.CopyToAsync(fs);
+				stream.Dispose();
+				fs.Close();
+				System.Diagnostics.Process.Start(doveSalvare, "/VERYSILENT");
+			}
+			catch (System.Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+		}
+	}
+}
