@@ -428,7 +428,7 @@ namespace Weldeza
             var versioneAttuale = Version;
             var argomenti = azienda + " " + prodotto + " " + versioneAttuale;
 
-            Process.Start(Updater ,argomenti);
+            Process.Start(Updater, "\"" + argomenti + "\"");
         }
     }
 }

@@ -55,6 +55,7 @@ namespace Weldeza.Windows
             UsernameBox.Text = "";
             PasswordBox.Password = "";
             Properties.Settings.Default.Reset();
+            KK_RevitApp.Disconnect();
         }
 
         // SSO login

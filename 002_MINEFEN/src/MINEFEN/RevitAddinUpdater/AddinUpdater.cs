@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Octokit;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -11,7 +12,7 @@ namespace MINEFEN.RevitAddinUpdater
 {
 	internal class AddinUpdater
 	{
-		private const string baseUrl = "https://api.github.com";
+		private static readonly string baseUrl = ConfigurationManager.AppSettings["baseUrl"];
 
 		private const string owner = "minefen-srls";
 
@@ -31,7 +32,7 @@ namespace MINEFEN.RevitAddinUpdater
 		{
 			this._personalToken = Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\MINEFEN\\" + repoName, "MinefenApiKey", null) as string;
 			Octokit.ProductHeaderValue productInformation = new Octokit.ProductHeaderValue("MINEFEN");
-			this._client = new GitHubClient(productInformation);
+			this._client = new GitHubClient(productInformation, new System.Uri(baseUrl));
 			this._client.Credentials = new Credentials(this._personalToken);
 			this._updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "MINEFEN");
 		}
@@ -76,7 +77,7 @@ namespace MINEFEN.RevitAddinUpdater
 					return;
 				}
 				int assetId = Enumerable.First<ReleaseAsset>(latestRelease.Assets).Id;
-				string url = $"{"https://api.github.com"}/repos/{owner}/{repositoryName}/releases/assets/{assetId}";
+				string url = $"{baseUrl}/repos/{owner}/{repositoryName}/releases/assets/{assetId}";
 				HttpClient httpClient = new HttpClient();
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + this._personalToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));

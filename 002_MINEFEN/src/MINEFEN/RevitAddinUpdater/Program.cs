@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Octokit;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -11,7 +12,7 @@ namespace MINEFEN.RevitAddinUpdater
 {
 	internal static class Program
 	{
-		private const string baseUrl = "https://api.github.com";
+		private static readonly string baseUrl = ConfigurationManager.AppSettings["baseUrl"];
 
 		[System.STAThread]
 		private static async Task Main(string[] args)
@@ -31,7 +32,7 @@ namespace MINEFEN.RevitAddinUpdater
 				MessageBox.Show(repositoryName + "\nImpossibile contattare il server:\nhttp key mancante, provare a reinstallare l'addin.");
 				return;
 			}
-			GitHubClient client = new GitHubClient(new Octokit.ProductHeaderValue(productHeaderValue));
+			GitHubClient client = new GitHubClient(new Octokit.ProductHeaderValue(productHeaderValue), new System.Uri(baseUrl));
 			client.Credentials = new Credentials(personalToken);
 			string updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), productHeaderValue);
 			try
@@ -49,7 +50,7 @@ namespace MINEFEN.RevitAddinUpdater
 				}
 				string doveSalvare = localFolder + "\\" + repositoryName + "_" + latestRelease.TagName + ".exe";
 				int id = Enumerable.First(latestRelease.Assets).Id;
-				string url = $"https://api.github.com/repos/{owner}/{repositoryName}/releases/assets/{id}";
+				string url = $"{baseUrl}/repos/{owner}/{repositoryName}/releases/assets/{id}";
 				HttpClient httpClient = new HttpClient();
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + personalToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
