@@ -64,6 +64,19 @@ namespace Weldeza.Tests
         {
             Aggiorna("1.2.1");
             Assert.False(File.Exists(Scaricato));
+            Aggiorna("1.2.0");
+            Assert.False(File.Exists(Scaricato));
+
+            AddinUpdater aggiornatore = new AddinUpdater(Repo);
+            aggiornatore.ImpostaVersione("1.2.0");
+            Assert.True(aggiornatore.UpdateAddin(Repo, "1.2.0").Wait(TimeSpan.FromSeconds(60)));
+            Assert.False(File.Exists(CartellaLocale + "\\" + Repo + ".exe"));
+        }
+
+        [Fact]
+        public void SenzaChiaveNelRegistroLAggiornatoreSiCrea()
+        {
+            Assert.Null(Record.Exception(() => new AddinUpdater("RepoSenzaChiave")));
         }
 
         [Fact]

@@ -26,7 +26,8 @@ namespace Weldeza.Tests
                 UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
             _porta = new Element(_documento, "Porta", null,
                 Parametro("Certificata", StorageType.Integer, SpecTypeId.Boolean.YesNo),
-                Parametro("Classe", StorageType.Integer), Parametro("Spessore", StorageType.Double),
+                Parametro("Classe", StorageType.Integer),
+                new Parameter(new Definition("Spessore", new ForgeTypeId("autodesk.spec.aec:length")), StorageType.Double, false, new ForgeTypeId("autodesk.unit.unit:millimeters")),
                 Parametro("Note", StorageType.String), Parametro("Tipo", StorageType.ElementId));
             _muro = new Element(_documento, "Muro", null, Parametro("Note", StorageType.String));
             KK_RevitApp.CheckDocs(new ExternalCommandData(new UIApplication(new UIDocument(_documento))));
@@ -63,17 +64,31 @@ namespace Weldeza.Tests
             Assert.Equal(0, certificata.AsInteger());
             Compila("Certificata", "forse", _porta);
             Assert.False(certificata.HasValue);
+            Compila("Certificata", "1", _porta);
+            Assert.Equal(1, certificata.AsInteger());
+            Compila("Certificata", "No", _porta);
+            Assert.True(certificata.HasValue);
+            Assert.Equal(0, certificata.AsInteger());
 
             Compila("Classe", "3", _porta);
             Assert.Equal(3, _porta.LookupParameter("Classe").AsInteger());
-            Compila("Spessore", "4", _porta);
-            Assert.Equal(4.0, _porta.LookupParameter("Spessore").AsDouble());
+            // 3048 mm, in the feet that Revit keeps lengths in
+            Compila("Spessore", "3048", _porta);
+            Assert.Equal(10.0, _porta.LookupParameter("Spessore").AsDouble(), 9);
 
             string dialogo = Compila("Note", "da verificare", _porta, _muro);
             Assert.Equal("da verificare", _porta.LookupParameter("Note").AsString());
             Assert.Equal("da verificare", _muro.LookupParameter("Note").AsString());
             Assert.Contains("Operazione eseguita correttamente", dialogo);
             Assert.Contains("Compilazione del parametro eseguita correttamente per 2 elementi selezionati", dialogo);
+        }
+
+        [Fact]
+        public void LavoraSulDocumentoAttivo()
+        {
+            Document altro = new Document();
+            KK_RevitApp.CheckDocs(new ExternalCommandData(new UIApplication(new UIDocument(altro))));
+            Assert.Same(altro, KK_RevitApp.Instance.Document);
         }
 
         [Fact]

@@ -70,14 +70,14 @@ namespace Weldeza
                     if (parametro.Definition.GetDataType() == SpecTypeId.Boolean.YesNo)
                     {
                         string infoTrim = infoDaScrivere.ToLower().Trim();
-                        if (infoTrim == "true" || infoTrim == "vero")
+                        if (infoTrim == "true" || infoTrim == "vero" || infoTrim == "1" || infoTrim == "si" || infoTrim == "sì")
                         {
                             if (!parametro.Set(1))
                             {
                                 throw new Exception($"Problema nel compilare con {infoDaScrivere} il parametro {NomeParametro} per {elemento.Name} - ID: {elemento.Id}");
                             }
                         }
-                        else if (infoTrim == "false" || infoTrim == "falso")
+                        else if (infoTrim == "false" || infoTrim == "falso" || infoTrim == "0" || infoTrim == "no")
                         {
                             if (!parametro.Set(0))
                             {
@@ -100,7 +100,7 @@ namespace Weldeza
                     
                     break;
                 case StorageType.Double:
-                    if (!parametro.Set(Convert.ToDouble(infoDaScrivere)))
+                    if (!parametro.Set(UnitUtils.ConvertToInternalUnits(Convert.ToDouble(infoDaScrivere), parametro.GetUnitTypeId())))
                         throw new Exception($"Problema nel compilare con {infoDaScrivere} il parametro {NomeParametro} per {elemento.Name} - ID: {elemento.Id}");
                     break;
                 case StorageType.String:

@@ -65,7 +65,7 @@ namespace Weldeza
                 }
                 else
                 {
-                    string errore = "Problema nella comunicazione con il server Geniuslab.\nRiprovare più tardi\n\n" + string.Format("codice {0}\n", interventi_response.StatusCode) + string.Format("{0}", interventi_response.Content);
+                    string errore = "Problema nella comunicazione con il server Geniuslab.\nRiprovare più tardi\n\n" + string.Format("codice {0}\n", interventi_response.StatusCode) + string.Format("{0}", interventi_response.Content?.ReadAsStringAsync().GetAwaiter().GetResult());
                     MessageBox.Show(errore);
                     return null;
                 }
@@ -98,7 +98,7 @@ namespace Weldeza
 
         public static bool Cantieri()
         {
-            string endpoint = Instance.BaseUrl + "/it/api/worksites/all_lighter?flg_test=false";
+            string endpoint = Instance.BaseUrl + "it/api/worksites/all_lighter?flg_test=false";
             Client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Token);
 
             HttpResponseMessage cantieri_response = Client.GetAsync(endpoint).GetAwaiter().GetResult();
@@ -143,13 +143,11 @@ namespace Weldeza
             {
                 if (loginWindow.Login == TipoLogin.Normale)
                 {
-                    Instance.LoginNormale(loginWindow);
-                    answer = true;
+                    answer = Instance.LoginNormale(loginWindow);
                 }
                 else if(loginWindow.Login == TipoLogin.SSO) 
                 {
-                    Instance.LoginSSO(loginWindow);
-                    answer = true;
+                    answer = Instance.LoginSSO(loginWindow);
                 }
                 else
                 {
@@ -256,7 +254,7 @@ namespace Weldeza
                 {
                     MessageBox.Show("login annullato dall'utente");
                 }
-            return true;
+            return success == true;
             }
 
         }
@@ -407,12 +405,13 @@ namespace Weldeza
             Username = "";
             Password = "";
             Token = "";
+            Logged = false;
             Save();
         }
 
         public static void CheckDocs(ExternalCommandData commandData)
         {
-            if (Instance.Document == null)
+            if (Instance.Document != commandData.Application.ActiveUIDocument.Document)
             {
                 Instance.Document = commandData.Application.ActiveUIDocument.Document;
                 Instance.UIApp = commandData.Application.ActiveUIDocument;

@@ -13,9 +13,20 @@ namespace Weldeza
         public void Execute(UIApplication app)
         {
             MappaturaWindow finestra = Commands.Mappatura.Finestra;
+            object testoPrecedente = finestra.TestoSelezione.Content;
             finestra.TestoSelezione.Content = "Premere Termina in alto a sinistra.";
             Configurazione config = finestra.Config;
-            var selezionati = KK_RevitApp.Instance.UIApp.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element);
+            IList<Reference> selezionati;
+            try
+            {
+                selezionati = KK_RevitApp.Instance.UIApp.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element);
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                // Esc: resta la selezione precedente
+                finestra.TestoSelezione.Content = testoPrecedente;
+                return;
+            }
             List<Element> elements = new List<Element>();
             foreach (var elemento in selezionati)
             {
@@ -57,7 +68,7 @@ namespace Weldeza
                     nomiParametri.Add(nomeParametro);
                 }
 
-                if (parametriInComune.Count > 0)
+                if (elemento != elements[0])
                 {
                     // restituisce i valori comuni
                     parametriInComune.IntersectWith(nomiParametri);

@@ -49,11 +49,14 @@ namespace Autodesk.Revit.DB
     public class Parameter
     {
         private object _valore;
-        public Parameter(Definition definition, StorageType storageType, bool isReadOnly = false)
+        private readonly ForgeTypeId _unita;
+        // unitTypeId: the unit that the project displays the value in; none is the general number unit
+        public Parameter(Definition definition, StorageType storageType, bool isReadOnly = false, ForgeTypeId unitTypeId = null)
         {
             Definition = definition;
             StorageType = storageType;
             IsReadOnly = isReadOnly;
+            _unita = unitTypeId ?? new ForgeTypeId("autodesk.unit.unit:general");
         }
         public Definition Definition { get; }
         public StorageType StorageType { get; }
@@ -66,6 +69,7 @@ namespace Autodesk.Revit.DB
         public int AsInteger() => _valore is int valore ? valore : 0;
         public double AsDouble() => _valore is double valore ? valore : 0;
         public string AsString() => _valore as string;
+        public ForgeTypeId GetUnitTypeId() => _unita;
 
         private bool Imposta(object valore)
         {
@@ -107,6 +111,22 @@ namespace Autodesk.Revit.DB
 
         public static Category GetCategory(Document document, ElementId categoryId) =>
             document.Elementi.Select(e => e.Category).FirstOrDefault(c => c != null && c.Id.Equals(categoryId));
+    }
+
+    // Revit keeps lengths in feet and angles in radians; a value in a display unit is converted to those.
+    public static class UnitUtils
+    {
+        private static readonly Dictionary<string, double> _fattori = new Dictionary<string, double>
+        {
+            ["autodesk.unit.unit:general"] = 1,
+            ["autodesk.unit.unit:feet"] = 1,
+            ["autodesk.unit.unit:millimeters"] = 1 / 304.8,
+            ["autodesk.unit.unit:centimeters"] = 1 / 30.48,
+            ["autodesk.unit.unit:meters"] = 1 / 0.3048,
+            ["autodesk.unit.unit:degrees"] = Math.PI / 180,
+        };
+
+        public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value * _fattori[unitTypeId.TypeId];
     }
 
     public static class LabelUtils

@@ -17,7 +17,7 @@ namespace Weldeza.Windows
 
             // Restore last credentials if exist
             var lastLogin = (string)Properties.Settings.Default["User"];
-            var lastPassword = (string)Properties.Settings.Default["Password"];
+            var lastPassword = Properties.Settings.Default.Password;
             if (!string.IsNullOrWhiteSpace(lastLogin) && !string.IsNullOrWhiteSpace(lastPassword))
             {
                 UsernameBox.Text = lastLogin;

@@ -33,7 +33,10 @@ namespace MINEFEN.RevitAddinUpdater
 			this._personalToken = Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\MINEFEN\\" + repoName, "MinefenApiKey", null) as string;
 			Octokit.ProductHeaderValue productInformation = new Octokit.ProductHeaderValue("MINEFEN");
 			this._client = new GitHubClient(productInformation, new System.Uri(baseUrl));
-			this._client.Credentials = new Credentials(this._personalToken);
+			if (this._personalToken != null)
+			{
+				this._client.Credentials = new Credentials(this._personalToken);
+			}
 			this._updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "MINEFEN");
 		}
 
@@ -72,7 +75,7 @@ namespace MINEFEN.RevitAddinUpdater
 				string doveSalvare = localFolder + "\\" + repositoryName + ".exe";
 				Release latestRelease = await this._client.Repository.Release.GetLatest(owner, repositoryName);
 				AddinVersion VersioneAggiornata = new AddinVersion(latestRelease.TagName);
-				if (!VersioneAggiornata.IsGreaterOrEqual(this.versioneCorrente))
+				if (this.versioneCorrente.IsGreaterOrEqual(VersioneAggiornata))
 				{
 					return;
 				}
@@ -82,11 +85,11 @@ namespace MINEFEN.RevitAddinUpdater
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + this._personalToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
 				httpClient.DefaultRequestHeaders.Add("User-Agent", "Update Addin Minefen");
-				Stream stream = await httpClient.GetStreamAsync(url);
-				FileStream fs = File.Create(doveSalvare);
-				await stream.CopyToAsync(fs);
-				stream.Dispose();
-				fs.Close();
+				using (Stream stream = await httpClient.GetStreamAsync(url))
+				using (FileStream fs = File.Create(doveSalvare))
+				{
+					await stream.CopyToAsync(fs);
+				}
 				System.Diagnostics.Process.Start(doveSalvare);
 			}
 			catch (System.Exception ex)

@@ -39,7 +39,7 @@ namespace MINEFEN.RevitAddinUpdater
 			{
 				Release latestRelease = await client.Repository.Release.GetLatest(owner, repositoryName);
 				AddinVersion versioneAggiornata = new AddinVersion(latestRelease.TagName);
-				if (!versioneAggiornata.IsGreaterOrEqual(thisVersion))
+				if (thisVersion.IsGreaterOrEqual(versioneAggiornata))
 				{
 					return;
 				}
@@ -55,11 +55,11 @@ namespace MINEFEN.RevitAddinUpdater
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + personalToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));
 				httpClient.DefaultRequestHeaders.Add("User-Agent", "test devuser github api c#");
-				Stream stream = await httpClient.GetStreamAsync(url);
-				FileStream fs = File.Create(doveSalvare);
-				await stream.CopyToAsync(fs);
-				stream.Dispose();
-				fs.Close();
+				using (Stream stream = await httpClient.GetStreamAsync(url))
+				using (FileStream fs = File.Create(doveSalvare))
+				{
+					await stream.CopyToAsync(fs);
+				}
 				System.Diagnostics.Process.Start(doveSalvare, "/VERYSILENT");
 			}
 			catch (System.Exception ex)
