@@ -22,7 +22,7 @@ namespace MINEFEN.RevitAddinUpdater
 
 		private string _updateFolder;
 
-		private const string ax = "MINEFEN";
+		private const string productHeaderValue = "MINEFEN";
 
 		private string _personalToken = "";
 
@@ -31,18 +31,18 @@ namespace MINEFEN.RevitAddinUpdater
 		public AddinUpdater(string repoName)
 		{
 			this._personalToken = Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\MINEFEN\\" + repoName, "MinefenApiKey", null) as string;
-			Octokit.ProductHeaderValue productInformation = new Octokit.ProductHeaderValue("MINEFEN");
+			Octokit.ProductHeaderValue productInformation = new Octokit.ProductHeaderValue(productHeaderValue);
 			this._client = new GitHubClient(productInformation, new System.Uri(baseUrl));
 			if (this._personalToken != null)
 			{
 				this._client.Credentials = new Credentials(this._personalToken);
 			}
-			this._updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "MINEFEN");
+			this._updateFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), productHeaderValue);
 		}
 
 		public async Task<Repository> GetRepository(string repoName)
 		{
-			return await this._client.Repository.Get("minefen-srls", repoName);
+			return await this._client.Repository.Get(owner, repoName);
 		}
 
 		public async Task<Release> GetLatestRelease(Repository repository)
@@ -57,30 +57,28 @@ namespace MINEFEN.RevitAddinUpdater
 
 		public async Task<ReleaseAsset> GetFirstAsset(Repository repository, Release release)
 		{
-			int assetId = Enumerable.First<ReleaseAsset>(release.Assets).Id;
+			int assetId = release.Assets.First().Id;
 			return await this._client.Repository.Release.GetAsset(repository.Id, assetId);
 		}
 
-		public async Task UpdateAddin(string repoName, string currentVersion, string repoOwner = "minefen-srls")
+		public async Task UpdateAddin(string repoName, string currentVersion, string repoOwner = owner)
 		{
 			try
 			{
-				string repositoryName = repoName;
-				string owner = repoOwner;
-				string localFolder = Path.Combine(this._updateFolder, repositoryName);
+				string localFolder = Path.Combine(this._updateFolder, repoName);
 				if (!Directory.Exists(localFolder))
 				{
 					Directory.CreateDirectory(localFolder);
 				}
-				string doveSalvare = localFolder + "\\" + repositoryName + ".exe";
-				Release latestRelease = await this._client.Repository.Release.GetLatest(owner, repositoryName);
-				AddinVersion VersioneAggiornata = new AddinVersion(latestRelease.TagName);
-				if (this.versioneCorrente.IsGreaterOrEqual(VersioneAggiornata))
+				string doveSalvare = localFolder + "\\" + repoName + ".exe";
+				Release latestRelease = await this._client.Repository.Release.GetLatest(repoOwner, repoName);
+				AddinVersion versioneAggiornata = new AddinVersion(latestRelease.TagName);
+				if (this.versioneCorrente.IsGreaterOrEqual(versioneAggiornata))
 				{
 					return;
 				}
-				int assetId = Enumerable.First<ReleaseAsset>(latestRelease.Assets).Id;
-				string url = $"{baseUrl}/repos/{owner}/{repositoryName}/releases/assets/{assetId}";
+				int assetId = latestRelease.Assets.First().Id;
+				string url = $"{baseUrl}/repos/{repoOwner}/{repoName}/releases/assets/{assetId}";
 				HttpClient httpClient = new HttpClient();
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + this._personalToken);
 				httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/octet-stream"));

@@ -12,7 +12,7 @@ namespace MINEFEN.RevitAddinUpdater
 
 		public AddinVersion(string tag)
 		{
-			string[] partiVersione = tag.Trim(new char[3] { 'v', 'V', ' ' }).Split(new char[4] { '.', ',', ';', '|' });
+			string[] partiVersione = tag.Trim('v', 'V', ' ').Split('.', ',', ';', '|');
 			for (int i = 0; i < partiVersione.Length; i++)
 			{
 				if (i == 0)

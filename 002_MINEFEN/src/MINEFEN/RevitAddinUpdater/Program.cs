@@ -21,7 +21,7 @@ namespace MINEFEN.RevitAddinUpdater
 			{
 				return;
 			}
-			string[] row = args[0].Split(new char[1] { ' ' });
+			string[] row = args[0].Split(' ');
 			string owner = row[0];
 			string repositoryName = row[1];
 			AddinVersion thisVersion = new AddinVersion(row[2]);
@@ -49,7 +49,7 @@ namespace MINEFEN.RevitAddinUpdater
 					Directory.CreateDirectory(localFolder);
 				}
 				string doveSalvare = localFolder + "\\" + repositoryName + "_" + latestRelease.TagName + ".exe";
-				int id = Enumerable.First(latestRelease.Assets).Id;
+				int id = latestRelease.Assets.First().Id;
 				string url = $"{baseUrl}/repos/{owner}/{repositoryName}/releases/assets/{id}";
 				HttpClient httpClient = new HttpClient();
 				httpClient.DefaultRequestHeaders.Add("Authorization", "token " + personalToken);
