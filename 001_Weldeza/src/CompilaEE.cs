@@ -89,8 +89,8 @@ namespace Weldeza
                     }
                     else
                     {
-                        int infoDaScrivereId = Convert.ToInt32(infoDaScrivere);
-                        if (!parametro.Set(infoDaScrivereId))
+                        int valoreIntero = Convert.ToInt32(infoDaScrivere);
+                        if (!parametro.Set(valoreIntero))
                         {
                             throw new Exception($"Problema nel compilare con {infoDaScrivere} il parametro {NomeParametro} per {elemento.Name} - ID: {elemento.Id}");
                             

@@ -60,7 +60,7 @@ namespace Weldeza
         }
         public string Name { get; set; }
         public ExternalEvent EventoSelezione { get; private set; }
-        public ExternalEvent CompilaExtEven { get; private set; }
+        public ExternalEvent CompilaExtEvent { get; private set; }
 
         public bool SelezionatoQualcosa
         {
@@ -102,7 +102,7 @@ namespace Weldeza
             _selezioneHandler = new SelezionaEE();
             EventoSelezione = ExternalEvent.Create(_selezioneHandler);
             _compilaHandler = new CompilaEE();
-            CompilaExtEven = ExternalEvent.Create(_compilaHandler);
+            CompilaExtEvent = ExternalEvent.Create(_compilaHandler);
         }
 
         private void PropCambiata([CallerMemberName] string nomeprop = null)
@@ -120,7 +120,7 @@ namespace Weldeza
             _compilaHandler.NomeParametro = nome;
             _compilaHandler.InfoDaScrivere = info;
             _compilaHandler.Elementi = ElementiSelezionati;
-            CompilaExtEven.Raise();
+            CompilaExtEvent.Raise();
         }
     }
 }

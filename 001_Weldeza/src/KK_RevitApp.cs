@@ -190,8 +190,8 @@ namespace Weldeza
                     HttpResponseMessage response = Client.PostAsync(endpoint, form).GetAwaiter().GetResult();
                     if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     {
-                        string responseToken = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                        var result = JsonSerializer.Deserialize<LoginResponse>(responseToken);
+                        string responseBody = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                        var result = JsonSerializer.Deserialize<LoginResponse>(responseBody);
                         Token = result.access_token;
                         Properties.Settings.Default.Token = Token;
                         Logged = true;
@@ -309,7 +309,7 @@ namespace Weldeza
         }
         public static readonly string Title = "Genius Lab";
         public Document Document;
-        public UIDocument UIApp { get; set; }
+        public UIDocument UIDocument { get; set; }
         private UIApplication Application;
         private UIControlledApplication _rvtApp;
         private static Uri _iconaStandard = new Uri("pack://application:,,,/Weldeza;component/Resources/kera32x32.png");
@@ -414,7 +414,7 @@ namespace Weldeza
             if (Instance.Document != commandData.Application.ActiveUIDocument.Document)
             {
                 Instance.Document = commandData.Application.ActiveUIDocument.Document;
-                Instance.UIApp = commandData.Application.ActiveUIDocument;
+                Instance.UIDocument = commandData.Application.ActiveUIDocument;
             }
         }
 

@@ -19,7 +19,7 @@ namespace Weldeza
             IList<Reference> selezionati;
             try
             {
-                selezionati = KK_RevitApp.Instance.UIApp.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element);
+                selezionati = KK_RevitApp.Instance.UIDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element);
             }
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {

@@ -16,7 +16,7 @@ namespace Weldeza.Windows
             Width = 350;
 
             // Restore last credentials if exist
-            var lastLogin = (string)Properties.Settings.Default["User"];
+            var lastLogin = Properties.Settings.Default.User;
             var lastPassword = Properties.Settings.Default.Password;
             if (!string.IsNullOrWhiteSpace(lastLogin) && !string.IsNullOrWhiteSpace(lastPassword))
             {
